@@ -47,7 +47,7 @@ namespace EnvironmentSelectionUtility.Logic.Utility
 				}
 			}
 
-			Log.TraceEnd(typeof(Odbc).FullName, MethodBase.GetCurrentMethod().Name, dsnName, retVal.ToString());
+			Log.TraceEnd(typeof(Odbc).FullName, MethodBase.GetCurrentMethod().Name, new object[] { dsnName, retVal });
 			return retVal;
 		}
 
@@ -110,13 +110,13 @@ namespace EnvironmentSelectionUtility.Logic.Utility
 			}
 			if (retVal && dbConn.OdbcAuthentication != originalConnection.OdbcAuthentication)
 			{
-				// Only Trusted maps to true; every other authentication type clears the
+				// Only Windows authentication maps to true; every other type clears the
 				// Trusted_Connection value.
-				retVal = UpdateTrustedConnection(dsnName, ((dbConn.OdbcAuthentication == Data.Enums.OdbcAuthenticationTypes.Trusted) ? true : false));
+				retVal = UpdateTrustedConnection(dsnName, ((dbConn.OdbcAuthentication == Data.Enums.OdbcAuthenticationTypes.WindowsAuthentication) ? true : false));
 				if (!retVal)
 				{
 					// failed, revert old settings
-					UpdateTrustedConnection(dsnName, ((originalConnection.OdbcAuthentication == Data.Enums.OdbcAuthenticationTypes.Trusted) ? true : false));
+					UpdateTrustedConnection(dsnName, ((originalConnection.OdbcAuthentication == Data.Enums.OdbcAuthenticationTypes.WindowsAuthentication) ? true : false));
 					if (driverUpdated) { UpdateDriver(dsnName, originalConnection.OdbcDriver, originalConnection.OdbcDriver); }
 					if (databaseUpdated) { UpdateDatabase(dsnName, originalConnection.OdbcDatabase); }
 					if (serverUpdated) { UpdateServer(dsnName, originalConnection.OdbcServer); }
@@ -330,7 +330,7 @@ namespace EnvironmentSelectionUtility.Logic.Utility
 								UpdateDatabase(dbConn.OdbcName, dbConn.OdbcDatabase);
 								UpdateServer(dbConn.OdbcName, dbConn.OdbcServer);
 								UpdateDriver(dbConn.OdbcName, dbConn.OdbcDriver, dbConn.OdbcDriver);
-								UpdateTrustedConnection(dbConn.OdbcName, ((dbConn.OdbcAuthentication == Data.Enums.OdbcAuthenticationTypes.Trusted) ? true : false));
+								UpdateTrustedConnection(dbConn.OdbcName, ((dbConn.OdbcAuthentication == Data.Enums.OdbcAuthenticationTypes.WindowsAuthentication) ? true : false));
 							}
 							else
 							{
