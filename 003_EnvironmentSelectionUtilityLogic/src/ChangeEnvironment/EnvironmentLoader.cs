@@ -35,6 +35,9 @@ namespace EnvironmentSelectionUtility.Logic.ChangeEnvironment
 		/// </summary>
 		public void BackgroundWorker_MainWork_BackgroundThread()
 		{
+			this.AllOk = true;
+			this.ErrorMessage = "";
+
 			if (this.EnvironmentToLoad == null)
 			{
 				this.AllOk = false;
