@@ -63,7 +63,11 @@ namespace EnvironmentSelectionUtility.Tests
         [Fact]
         public void Job1_ListsEnvironmentsAndPreselectsTheCurrentOne()
         {
-            VMChangeEnvironment vm = NewPicker();
+            VMChangeEnvironment vm = new VMChangeEnvironment();
+            List<string> changed = new List<string>();
+            vm.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
+            vm.LoadEnvironments();
+            Assert.Contains("AvailableEnvironments", changed);
 
             Assert.Equal(SavedNames().OrderBy(name => name), vm.AvailableEnvironments.Select(env => env.DaldeRioEnvironment.Name).OrderBy(name => name));
             Assert.Equal(new[] { "Current" }, vm.AvailableEnvironments.Where(env => env.IsCurrentEnvironment).Select(env => env.DaldeRioEnvironment.Name));

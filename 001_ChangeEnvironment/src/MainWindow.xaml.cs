@@ -79,6 +79,18 @@ namespace ChangeEnvironment
             this.ShowDeleteDialog();
         }
 
+        /// <summary>
+        /// Opens the window that saves the current setup, then lists the environments again.
+        /// </summary>
+        private void SaveCurrent_Click(object sender, RoutedEventArgs e)
+        {
+            CurrentEnvironmentWindow window = new CurrentEnvironmentWindow();
+            window.Owner = this;
+            window.ShowDialog();
+
+            this.ViewModel.LoadEnvironments();
+        }
+
         private void DeleteConfirmed(object sender, EventArgs e)
         {
             this.ViewModel.RemoveSelectedEnvironment();

@@ -161,6 +161,7 @@ namespace EnvironmentSelectionUtility.ViewModel
 
                 AvailableEnvironments.Add(vmItem);
             }
+            OnPropertyChanged("AvailableEnvironments");
         }
 
         private void VMDaldeRioEnvironment_Selected(object sender, EventArgs e)
