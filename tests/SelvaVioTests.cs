@@ -132,7 +132,8 @@ namespace EnvironmentSelectionUtility.Tests
                 "name_field_state\tStatus Feld\n" +
                 "NAME_RELEASED_STRING Freigegeben\n" +
                 "NAME_FIELD_STATE Ignored\n" +
-                " NAME_PART_TABLE Indented\n");
+                " NAME_PART_TABLE Indented\n" +
+                "NAME_FIELD_UM Einheit\n");
             try
             {
                 DaldeRioPdmLocalizer names = new DaldeRioPdmLocalizer(Logger.Instance.Log, langFile);
@@ -141,6 +142,7 @@ namespace EnvironmentSelectionUtility.Tests
                 Assert.Equal("Freigegeben", names.ReleasedState);
                 Assert.Equal("PART", names.PartTable);
                 Assert.Equal("REVISIONS", names.RevisionsTable);
+                Assert.Equal("Einheit", names.UmField);
             }
             finally
             {
@@ -151,6 +153,7 @@ namespace EnvironmentSelectionUtility.Tests
             Assert.Equal("DOCUMENT", standard.DocTable);
             Assert.Equal("STATE", standard.StateField);
             Assert.Equal("BEING_MODIFIED", standard.CheckedOutState);
+            Assert.Equal("UM", standard.UmField);
         }
     }
 }

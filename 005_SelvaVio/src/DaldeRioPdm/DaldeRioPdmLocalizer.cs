@@ -786,7 +786,7 @@ namespace SelvaVio.DaldeRioPdm
             {
                 if (string.IsNullOrEmpty(umField))
                 {
-                    umField = GetFieldValue("");
+                    umField = GetFieldValue("UM");
                 }
                 return umField;
             }
