@@ -35,13 +35,15 @@ namespace EnvironmentSelectionUtility.Data.RegistryTools
         }
 
         /// <summary>
-        /// Reads a value from the process's default view, as SetLocalMachineWow64RegistryValue
-        /// writes it.
+        /// Reads a value from the 32-bit view, as SetLocalMachineWow64RegistryValue writes it.
         /// </summary>
         /// <returns>The value as text, or "" when the key or the value is absent.</returns>
         public string GetLocalMachineWow64RegistryValue( string regKey, string valueName )
         {
-            return GetValue( Registry.LocalMachine, regKey, valueName );
+            using ( RegistryKey key = RegistryKey.OpenBaseKey( RegistryHive.LocalMachine, RegistryView.Registry32 ) )
+            {
+                return GetValue( key, regKey, valueName );
+            }
         }
 
         /// <summary>

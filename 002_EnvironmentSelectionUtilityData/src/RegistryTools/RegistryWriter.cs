@@ -70,7 +70,7 @@ namespace EnvironmentSelectionUtility.Data.RegistryTools
 
                 // The caller only sees e.Message. The full exception goes to the log.
                 Log.WriteError( e, "Error setting registry value: " + regKey + "\\" + valueName + ": " +
-                    valueData.ToString(), GetType().ToString(), MethodBase.GetCurrentMethod().Name );
+                    valueData?.ToString(), GetType().ToString(), MethodBase.GetCurrentMethod().Name );
 
                 errMsg = e.Message;
             }
@@ -95,7 +95,7 @@ namespace EnvironmentSelectionUtility.Data.RegistryTools
         /// <returns>boolean value to indicate success</returns>
         public bool SetLocalMachineWow64RegistryValue( string regKey, string valueName, object valueData, RegistryValueKind valueKind, out string errMsg )
         {
-            // Writes to the key under the process's default registry view.
+            // Writes to the key under the 32-bit registry view.
             Log.TraceStart( GetType().ToString(), MethodBase.GetCurrentMethod().Name, new object[] { regKey, valueName, valueData, valueKind } );
 
             bool ret = true;
@@ -103,9 +103,10 @@ namespace EnvironmentSelectionUtility.Data.RegistryTools
 
             try
             {
-                // Registry.LocalMachine follows the process bitness: a 32-bit process is
-                // redirected to the 32-bit view, and a 64-bit process writes the native key.
-                using ( RegistryKey key = Registry.LocalMachine.OpenSubKey( regKey, true ) )
+                // Uses the 32-bit registry view explicitly, so a 64-bit process writes the
+                // redirected key too, not the native one.
+                using ( RegistryKey baseKey = RegistryKey.OpenBaseKey( RegistryHive.LocalMachine, RegistryView.Registry32 ) )
+                using ( RegistryKey key = baseKey.OpenSubKey( regKey, true ) )
                 {
                     if ( key != null )
                     {
@@ -124,7 +125,7 @@ namespace EnvironmentSelectionUtility.Data.RegistryTools
                 ret = false;
 
                 Log.WriteError( e, "Error setting registry value: " + regKey + "\\" + valueName + ": " +
-                    valueData.ToString(), GetType().ToString(), MethodBase.GetCurrentMethod().Name );
+                    valueData?.ToString(), GetType().ToString(), MethodBase.GetCurrentMethod().Name );
 
                 errMsg = e.Message;
             }
@@ -194,9 +195,9 @@ namespace EnvironmentSelectionUtility.Data.RegistryTools
                         if ( !found )
                         {
                             // CreateSubKey also creates any missing intermediate keys in the
-                            // combined path. The returned handle is not kept, because the key is
-                            // reopened below.
-                            key.CreateSubKey( regKey + "\\" + newKey );
+                            // combined path. The returned handle is closed at once, because the key
+                            // is reopened below.
+                            key.CreateSubKey( regKey + "\\" + newKey )?.Close();
 
                             // Reopening the key confirms that it really exists instead of relying
                             // on CreateSubKey alone.
@@ -268,7 +269,7 @@ namespace EnvironmentSelectionUtility.Data.RegistryTools
                     if ( !found )
                     {
                         // Creates any missing intermediate keys along the combined path.
-                        key.CreateSubKey( regKey + "\\" + newKey );
+                        key.CreateSubKey( regKey + "\\" + newKey )?.Close();
 
                         using ( RegistryKey testKey = key.OpenSubKey( regKey + "\\" + newKey ) )
                         {
@@ -517,8 +518,7 @@ namespace EnvironmentSelectionUtility.Data.RegistryTools
         /// <returns>boolean value to indicate success</returns>
         public bool DeleteLocalMachineWow64RegistryValue( string regKey, string valueName, out string errMsg )
         {
-            // Same rules as DeleteLocalMachineRegistryValue, applied to the process's default
-            // registry view.
+            // Same rules as DeleteLocalMachineRegistryValue, applied to the 32-bit registry view.
             Log.TraceStart( GetType().ToString(), MethodBase.GetCurrentMethod().Name, new object[] { regKey, valueName } );
 
             bool ret = true;
@@ -526,9 +526,9 @@ namespace EnvironmentSelectionUtility.Data.RegistryTools
 
             try
             {
-                // Registry.LocalMachine follows the process bitness, so a 32-bit process is
-                // redirected to the 32-bit view.
-                using ( RegistryKey key = Registry.LocalMachine.OpenSubKey( regKey, true ) )
+                // Uses the 32-bit registry view explicitly, whatever the process bitness.
+                using ( RegistryKey baseKey = RegistryKey.OpenBaseKey( RegistryHive.LocalMachine, RegistryView.Registry32 ) )
+                using ( RegistryKey key = baseKey.OpenSubKey( regKey, true ) )
                 {
                     if ( key != null )
                     {
