@@ -54,6 +54,12 @@ namespace EnvironmentSelectionUtility.Logic.ChangeEnvironment
 				string currentDriveMaping = MappedDrives.GetMappedPath(driveLetter);
 				if (currentDriveMaping.ToUpper() != networkPath.ToUpper())
 				{
+					// save off the original path (empty if it was not mapped) before the letter is
+					// unmapped, so it can be restored even when mapping the new path fails
+					if (!this.OriginalMappedDrives.ContainsKey(driveLetter))
+					{
+						this.OriginalMappedDrives.Add(driveLetter, currentDriveMaping);
+					}
 					string errMsg;
 					if (!MapDrive(driveLetter, networkPath, out errMsg))
 					{
@@ -62,11 +68,6 @@ namespace EnvironmentSelectionUtility.Logic.ChangeEnvironment
 						Log.WriteError(this.ErrorMessage, this.GetType().Name, MethodBase.GetCurrentMethod().Name);
 						Log.TraceEnd(this.GetType().Name, MethodBase.GetCurrentMethod().Name);
 						return;
-					}
-					// we must have mapped this, so save off the original path (empty if it was not mapped)
-					if (!this.OriginalMappedDrives.ContainsKey(driveLetter))
-					{
-						this.OriginalMappedDrives.Add(driveLetter, currentDriveMaping);
 					}
 				}
 			}

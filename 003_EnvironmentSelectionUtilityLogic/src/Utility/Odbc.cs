@@ -278,7 +278,8 @@ namespace EnvironmentSelectionUtility.Logic.Utility
 		#region Reset
 
 		/// <summary>
-		/// Always returns true; the result of the update is ignored.
+		/// Always returns true; the result of the update is ignored. A null dbConn stands for a data
+		/// source that did not exist before the update created it, so it is removed again.
 		/// </summary>
 		public static bool ResetThisDatabaseConnection(string dsnName, DatabaseConnection dbConn)
 		{
@@ -290,6 +291,14 @@ namespace EnvironmentSelectionUtility.Logic.Utility
 			{
 				DatabaseConnection oldConn;
 				UpdateThisDatabaseConnection(dsnName, dbConn, out oldConn);
+			}
+			else
+			{
+				string errMsg;
+				RegistryUtility.Instance.Writer.DeleteSubKey(odbcRegKey.TrimEnd('\\'), dsnName, out errMsg);
+				RegistryUtility.Instance.Writer.DeleteWow64SubKey(odbcRegKey.TrimEnd('\\'), dsnName, out errMsg);
+				RegistryUtility.Instance.Writer.DeleteLocalMachineRegistryValue(driverKeyStart, dsnName, out errMsg);
+				RegistryUtility.Instance.Writer.DeleteLocalMachineWow64RegistryValue(driverKeyStart, dsnName, out errMsg);
 			}
 
 			Log.TraceEnd(typeof(Odbc).FullName, MethodBase.GetCurrentMethod().Name, retVal.ToString());
@@ -326,11 +335,12 @@ namespace EnvironmentSelectionUtility.Logic.Utility
 							retVal = RegistryUtility.Instance.Writer.SetLocalMachineWow64RegistryValue(driverPath, dbConn.OdbcName, dbConn.OdbcDriver, RegistryValueKind.String, out errMsg);
 							if (retVal)
 							{
-								// update with all the rest of the values
-								UpdateDatabase(dbConn.OdbcName, dbConn.OdbcDatabase);
-								UpdateServer(dbConn.OdbcName, dbConn.OdbcServer);
-								UpdateDriver(dbConn.OdbcName, dbConn.OdbcDriver, dbConn.OdbcDriver);
-								UpdateTrustedConnection(dbConn.OdbcName, ((dbConn.OdbcAuthentication == Data.Enums.OdbcAuthenticationTypes.WindowsAuthentication) ? true : false));
+								// update with all the rest of the values; on failure remove the data source we just made
+								retVal = UpdateDatabase(dbConn.OdbcName, dbConn.OdbcDatabase) &&
+									UpdateServer(dbConn.OdbcName, dbConn.OdbcServer) &&
+									UpdateDriver(dbConn.OdbcName, dbConn.OdbcDriver, dbConn.OdbcDriver) &&
+									UpdateTrustedConnection(dbConn.OdbcName, ((dbConn.OdbcAuthentication == Data.Enums.OdbcAuthenticationTypes.WindowsAuthentication) ? true : false));
+								if (!retVal) { ResetThisDatabaseConnection(dbConn.OdbcName, null); }
 							}
 							else
 							{
