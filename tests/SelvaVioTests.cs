@@ -6,6 +6,7 @@ using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Threading;
 using System.Xml.Linq;
 using Xunit;
 
@@ -34,6 +35,23 @@ namespace EnvironmentSelectionUtility.Tests
         [Fact]
         public void Job7_EachLevelGoesToItsOwnXmlFile()
         {
+            // Another thread logs while the first info entry is on its way to its file, through a
+            // rule that comes before the logger's own; each thread keeps its own class and method.
+            NLogLogger other = new NLogLogger("Other" + app, new TempFolderLogFileSet("Other" + app, company));
+            bool interrupted = false;
+            NLog.Config.LoggingConfiguration config = NLog.LogManager.Configuration;
+            config.AddRule(NLog.LogLevel.Info, NLog.LogLevel.Info, new NLog.Targets.MethodCallTarget("Interrupt" + app, (logEvent, parameters) =>
+            {
+                if (!interrupted)
+                {
+                    interrupted = true;
+                    Thread thread = new Thread(() => other.WriteInfo("other thread", "OtherCls", "OtherMeth"));
+                    thread.Start();
+                    thread.Join();
+                }
+            }), app + "*");
+            NLog.LogManager.Configuration = config;
+
             TempFolderLogFileSet files = new TempFolderLogFileSet(app, company);
             NLogLogger log = new NLogLogger(app, files);
 
@@ -52,6 +70,9 @@ namespace EnvironmentSelectionUtility.Tests
             Assert.Equal("p2", Assert.Single(Entries(files.DebugLogFile)).Element("methodParams").Value);
             XElement info = Assert.Single(Entries(files.InfoLogFile));
             Assert.Equal("info message", info.Element("message").Value);
+            Assert.True(interrupted);
+            Assert.Equal("Cls", (string)info.Element("class"));
+            Assert.Equal("Meth", (string)info.Element("method"));
             // Context values are cleared after each write, so a later entry does not inherit them
             // (empty elements are left out).
             Assert.Null(info.Element("methodParams"));
@@ -74,7 +95,7 @@ namespace EnvironmentSelectionUtility.Tests
             log.TraceEnd("Cls", "Later", new object[] { "", "a", null });
             XElement end = Entries(files.TraceLogFile).Last();
             Assert.Equal("END", end.Element("message").Value);
-            Assert.Equal("a|NULL", end.Element("methodParams").Value);
+            Assert.Equal("|a|NULL", end.Element("methodParams").Value);
         }
 
         [Fact]

@@ -2,6 +2,10 @@ using NLog;
 using System;
 using System.Text;
 
+// MappedDiagnosticsContext keeps the class, method and parameters per thread; NLog 5 marks it
+// obsolete but still supports it.
+#pragma warning disable CS0618
+
 namespace SelvaVio.Logging
 {
     /// <summary>
@@ -63,45 +67,46 @@ namespace SelvaVio.Logging
 
             traceLayout.Elements.Add(new NLog.Layouts.XmlElement("time", "${longdate}"));
             traceLayout.Elements.Add(new NLog.Layouts.XmlElement("message", "${message}"));
-            // The class, method and methodParams elements read from the global diagnostics
-            // context, which the Write methods fill just before logging and blank just after.
-            traceLayout.Elements.Add(new NLog.Layouts.XmlElement("class", "${gdc:item=class}"));
-            traceLayout.Elements.Add(new NLog.Layouts.XmlElement("method", "${gdc:item=method}"));
-            traceLayout.Elements.Add(new NLog.Layouts.XmlElement("methodParams", "${gdc:item=methodParams}"));
+            // The class, method and methodParams elements read from the calling thread's mapped
+            // diagnostics context, which the Write methods fill just before logging and blank
+            // just after.
+            traceLayout.Elements.Add(new NLog.Layouts.XmlElement("class", "${mdc:item=class}"));
+            traceLayout.Elements.Add(new NLog.Layouts.XmlElement("method", "${mdc:item=method}"));
+            traceLayout.Elements.Add(new NLog.Layouts.XmlElement("methodParams", "${mdc:item=methodParams}"));
 
             debugLayout.Elements.Add(new NLog.Layouts.XmlElement("time", "${longdate}"));
             debugLayout.Elements.Add(new NLog.Layouts.XmlElement("message", "${message}"));
-            debugLayout.Elements.Add(new NLog.Layouts.XmlElement("class", "${gdc:item=class}"));
-            debugLayout.Elements.Add(new NLog.Layouts.XmlElement("method", "${gdc:item=method}"));
-            debugLayout.Elements.Add(new NLog.Layouts.XmlElement("methodParams", "${gdc:item=methodParams}"));
+            debugLayout.Elements.Add(new NLog.Layouts.XmlElement("class", "${mdc:item=class}"));
+            debugLayout.Elements.Add(new NLog.Layouts.XmlElement("method", "${mdc:item=method}"));
+            debugLayout.Elements.Add(new NLog.Layouts.XmlElement("methodParams", "${mdc:item=methodParams}"));
 
             infoLayout.Elements.Add(new NLog.Layouts.XmlElement("time", "${longdate}"));
             infoLayout.Elements.Add(new NLog.Layouts.XmlElement("message", "${message}"));
-            infoLayout.Elements.Add(new NLog.Layouts.XmlElement("class", "${gdc:item=class}"));
-            infoLayout.Elements.Add(new NLog.Layouts.XmlElement("method", "${gdc:item=method}"));
-            infoLayout.Elements.Add(new NLog.Layouts.XmlElement("methodParams", "${gdc:item=methodParams}"));
+            infoLayout.Elements.Add(new NLog.Layouts.XmlElement("class", "${mdc:item=class}"));
+            infoLayout.Elements.Add(new NLog.Layouts.XmlElement("method", "${mdc:item=method}"));
+            infoLayout.Elements.Add(new NLog.Layouts.XmlElement("methodParams", "${mdc:item=methodParams}"));
 
             warningLayout.Elements.Add(new NLog.Layouts.XmlElement("time", "${longdate}"));
             warningLayout.Elements.Add(new NLog.Layouts.XmlElement("message", "${message}"));
-            warningLayout.Elements.Add(new NLog.Layouts.XmlElement("class", "${gdc:item=class}"));
-            warningLayout.Elements.Add(new NLog.Layouts.XmlElement("method", "${gdc:item=method}"));
-            warningLayout.Elements.Add(new NLog.Layouts.XmlElement("methodParams", "${gdc:item=methodParams}"));
+            warningLayout.Elements.Add(new NLog.Layouts.XmlElement("class", "${mdc:item=class}"));
+            warningLayout.Elements.Add(new NLog.Layouts.XmlElement("method", "${mdc:item=method}"));
+            warningLayout.Elements.Add(new NLog.Layouts.XmlElement("methodParams", "${mdc:item=methodParams}"));
 
             errorLayout.Elements.Add(new NLog.Layouts.XmlElement("time", "${longdate}"));
             errorLayout.Elements.Add(new NLog.Layouts.XmlElement("message", "${message}"));
             // Only the error and fatal layouts include the exception, so exceptions passed at
             // other levels are not written.
             errorLayout.Elements.Add(new NLog.Layouts.XmlElement("exception", "${exception:format=tostring}"));
-            errorLayout.Elements.Add(new NLog.Layouts.XmlElement("class", "${gdc:item=class}"));
-            errorLayout.Elements.Add(new NLog.Layouts.XmlElement("method", "${gdc:item=method}"));
-            errorLayout.Elements.Add(new NLog.Layouts.XmlElement("methodParams", "${gdc:item=methodParams}"));
+            errorLayout.Elements.Add(new NLog.Layouts.XmlElement("class", "${mdc:item=class}"));
+            errorLayout.Elements.Add(new NLog.Layouts.XmlElement("method", "${mdc:item=method}"));
+            errorLayout.Elements.Add(new NLog.Layouts.XmlElement("methodParams", "${mdc:item=methodParams}"));
 
             fatalLayout.Elements.Add(new NLog.Layouts.XmlElement("time", "${longdate}"));
             fatalLayout.Elements.Add(new NLog.Layouts.XmlElement("message", "${message}"));
             fatalLayout.Elements.Add(new NLog.Layouts.XmlElement("exception", "${exception:format=tostring}"));
-            fatalLayout.Elements.Add(new NLog.Layouts.XmlElement("class", "${gdc:item=class}"));
-            fatalLayout.Elements.Add(new NLog.Layouts.XmlElement("method", "${gdc:item=method}"));
-            fatalLayout.Elements.Add(new NLog.Layouts.XmlElement("methodParams", "${gdc:item=methodParams}"));
+            fatalLayout.Elements.Add(new NLog.Layouts.XmlElement("class", "${mdc:item=class}"));
+            fatalLayout.Elements.Add(new NLog.Layouts.XmlElement("method", "${mdc:item=method}"));
+            fatalLayout.Elements.Add(new NLog.Layouts.XmlElement("methodParams", "${mdc:item=methodParams}"));
 
             traceLog.Layout = traceLayout;
             debugLog.Layout = debugLayout;
@@ -153,34 +158,34 @@ namespace SelvaVio.Logging
         }
 
         /// <summary>
-        /// The context is global, not per thread, so concurrent calls can overwrite each other's
+        /// The context is kept per thread, so concurrent calls do not overwrite each other's
         /// class, method or parameter values before the message is rendered.
         /// </summary>
         public void WriteFatal(Exception ex, string msg, string methodParams)
         {
             if (FatalEnabled)
             {
-                NLog.GlobalDiagnosticsContext.Set("methodParams", methodParams);
+                NLog.MappedDiagnosticsContext.Set("methodParams", methodParams);
                 Log.Fatal(ex, msg);
                 // Resetting to an empty string stops a later call without parameters from writing
                 // a stale methodParams value.
-                NLog.GlobalDiagnosticsContext.Set("methodParams", "");
+                NLog.MappedDiagnosticsContext.Set("methodParams", "");
             }
         }
 
         /// <summary>
         /// Only class and method are set here, so methodParams keeps whatever value was last left
-        /// in the global context.
+        /// in this thread's context.
         /// </summary>
         public void WriteFatal(string msg, string className, string methodName)
         {
             if (FatalEnabled)
             {
-                NLog.GlobalDiagnosticsContext.Set("class", className);
-                NLog.GlobalDiagnosticsContext.Set("method", methodName);
+                NLog.MappedDiagnosticsContext.Set("class", className);
+                NLog.MappedDiagnosticsContext.Set("method", methodName);
                 Log.Fatal(msg);
-                NLog.GlobalDiagnosticsContext.Set("class", "");
-                NLog.GlobalDiagnosticsContext.Set("method", "");
+                NLog.MappedDiagnosticsContext.Set("class", "");
+                NLog.MappedDiagnosticsContext.Set("method", "");
             }
         }
 
@@ -188,13 +193,13 @@ namespace SelvaVio.Logging
         {
             if (FatalEnabled)
             {
-                NLog.GlobalDiagnosticsContext.Set("class", className);
-                NLog.GlobalDiagnosticsContext.Set("method", methodName);
-                NLog.GlobalDiagnosticsContext.Set("methodParams", methodParams);
+                NLog.MappedDiagnosticsContext.Set("class", className);
+                NLog.MappedDiagnosticsContext.Set("method", methodName);
+                NLog.MappedDiagnosticsContext.Set("methodParams", methodParams);
                 Log.Fatal(msg);
-                NLog.GlobalDiagnosticsContext.Set("class", "");
-                NLog.GlobalDiagnosticsContext.Set("method", "");
-                NLog.GlobalDiagnosticsContext.Set("methodParams", "");
+                NLog.MappedDiagnosticsContext.Set("class", "");
+                NLog.MappedDiagnosticsContext.Set("method", "");
+                NLog.MappedDiagnosticsContext.Set("methodParams", "");
             }
         }
 
@@ -202,11 +207,11 @@ namespace SelvaVio.Logging
         {
             if (FatalEnabled)
             {
-                NLog.GlobalDiagnosticsContext.Set("class", className);
-                NLog.GlobalDiagnosticsContext.Set("method", methodName);
+                NLog.MappedDiagnosticsContext.Set("class", className);
+                NLog.MappedDiagnosticsContext.Set("method", methodName);
                 Log.Fatal(ex, msg);
-                NLog.GlobalDiagnosticsContext.Set("class", "");
-                NLog.GlobalDiagnosticsContext.Set("method", "");
+                NLog.MappedDiagnosticsContext.Set("class", "");
+                NLog.MappedDiagnosticsContext.Set("method", "");
             }
         }
 
@@ -218,11 +223,11 @@ namespace SelvaVio.Logging
         {
             if (FatalEnabled)
             {
-                NLog.GlobalDiagnosticsContext.Set("class", className);
-                NLog.GlobalDiagnosticsContext.Set("method", methodName);
+                NLog.MappedDiagnosticsContext.Set("class", className);
+                NLog.MappedDiagnosticsContext.Set("method", methodName);
                 Log.Fatal(ex, msg);
-                NLog.GlobalDiagnosticsContext.Set("class", "");
-                NLog.GlobalDiagnosticsContext.Set("method", "");
+                NLog.MappedDiagnosticsContext.Set("class", "");
+                NLog.MappedDiagnosticsContext.Set("method", "");
             }
         }
 
@@ -230,13 +235,13 @@ namespace SelvaVio.Logging
         {
             if (FatalEnabled)
             {
-                NLog.GlobalDiagnosticsContext.Set("class", className);
-                NLog.GlobalDiagnosticsContext.Set("method", methodName);
-                NLog.GlobalDiagnosticsContext.Set("methodParams", methodParams);
+                NLog.MappedDiagnosticsContext.Set("class", className);
+                NLog.MappedDiagnosticsContext.Set("method", methodName);
+                NLog.MappedDiagnosticsContext.Set("methodParams", methodParams);
                 Log.Fatal(ex, msg);
-                NLog.GlobalDiagnosticsContext.Set("class", "");
-                NLog.GlobalDiagnosticsContext.Set("method", "");
-                NLog.GlobalDiagnosticsContext.Set("methodParams", "");
+                NLog.MappedDiagnosticsContext.Set("class", "");
+                NLog.MappedDiagnosticsContext.Set("method", "");
+                NLog.MappedDiagnosticsContext.Set("methodParams", "");
             }
         }
 
@@ -260,9 +265,9 @@ namespace SelvaVio.Logging
         {
             if (ErrorEnabled)
             {
-                NLog.GlobalDiagnosticsContext.Set("methodParams", methodParams);
+                NLog.MappedDiagnosticsContext.Set("methodParams", methodParams);
                 Log.Error(ex, msg);
-                NLog.GlobalDiagnosticsContext.Set("methodParams", "");
+                NLog.MappedDiagnosticsContext.Set("methodParams", "");
             }
         }
 
@@ -270,11 +275,11 @@ namespace SelvaVio.Logging
         {
             if (ErrorEnabled)
             {
-                NLog.GlobalDiagnosticsContext.Set("class", className);
-                NLog.GlobalDiagnosticsContext.Set("method", methodName);
+                NLog.MappedDiagnosticsContext.Set("class", className);
+                NLog.MappedDiagnosticsContext.Set("method", methodName);
                 Log.Error(msg);
-                NLog.GlobalDiagnosticsContext.Set("class", "");
-                NLog.GlobalDiagnosticsContext.Set("method", "");
+                NLog.MappedDiagnosticsContext.Set("class", "");
+                NLog.MappedDiagnosticsContext.Set("method", "");
             }
         }
 
@@ -283,13 +288,13 @@ namespace SelvaVio.Logging
         {
             if (ErrorEnabled)
             {
-                NLog.GlobalDiagnosticsContext.Set("class", className);
-                NLog.GlobalDiagnosticsContext.Set("method", methodName);
-                NLog.GlobalDiagnosticsContext.Set("methodParams", methodParams);
+                NLog.MappedDiagnosticsContext.Set("class", className);
+                NLog.MappedDiagnosticsContext.Set("method", methodName);
+                NLog.MappedDiagnosticsContext.Set("methodParams", methodParams);
                 Log.Error(msg);
-                NLog.GlobalDiagnosticsContext.Set("class", "");
-                NLog.GlobalDiagnosticsContext.Set("method", "");
-                NLog.GlobalDiagnosticsContext.Set("methodParams", "");
+                NLog.MappedDiagnosticsContext.Set("class", "");
+                NLog.MappedDiagnosticsContext.Set("method", "");
+                NLog.MappedDiagnosticsContext.Set("methodParams", "");
             }
         }
 
@@ -297,11 +302,11 @@ namespace SelvaVio.Logging
         {
             if (ErrorEnabled)
             {
-                NLog.GlobalDiagnosticsContext.Set("class", className);
-                NLog.GlobalDiagnosticsContext.Set("method", methodName);
+                NLog.MappedDiagnosticsContext.Set("class", className);
+                NLog.MappedDiagnosticsContext.Set("method", methodName);
                 Log.Error(ex, msg);
-                NLog.GlobalDiagnosticsContext.Set("class", "");
-                NLog.GlobalDiagnosticsContext.Set("method", "");
+                NLog.MappedDiagnosticsContext.Set("class", "");
+                NLog.MappedDiagnosticsContext.Set("method", "");
             }
         }
 
@@ -309,11 +314,11 @@ namespace SelvaVio.Logging
         {
             if (ErrorEnabled)
             {
-                NLog.GlobalDiagnosticsContext.Set("class", className);
-                NLog.GlobalDiagnosticsContext.Set("method", methodName);
+                NLog.MappedDiagnosticsContext.Set("class", className);
+                NLog.MappedDiagnosticsContext.Set("method", methodName);
                 Log.Error(ex, msg);
-                NLog.GlobalDiagnosticsContext.Set("class", "");
-                NLog.GlobalDiagnosticsContext.Set("method", "");
+                NLog.MappedDiagnosticsContext.Set("class", "");
+                NLog.MappedDiagnosticsContext.Set("method", "");
             }
         }
 
@@ -321,13 +326,13 @@ namespace SelvaVio.Logging
         {
             if (ErrorEnabled)
             {
-                NLog.GlobalDiagnosticsContext.Set("class", className);
-                NLog.GlobalDiagnosticsContext.Set("method", methodName);
-                NLog.GlobalDiagnosticsContext.Set("methodParams", methodParams);
+                NLog.MappedDiagnosticsContext.Set("class", className);
+                NLog.MappedDiagnosticsContext.Set("method", methodName);
+                NLog.MappedDiagnosticsContext.Set("methodParams", methodParams);
                 Log.Error(ex, msg);
-                NLog.GlobalDiagnosticsContext.Set("class", "");
-                NLog.GlobalDiagnosticsContext.Set("method", "");
-                NLog.GlobalDiagnosticsContext.Set("methodParams", "");
+                NLog.MappedDiagnosticsContext.Set("class", "");
+                NLog.MappedDiagnosticsContext.Set("method", "");
+                NLog.MappedDiagnosticsContext.Set("methodParams", "");
             }
         }
         /// <summary>
@@ -346,9 +351,9 @@ namespace SelvaVio.Logging
         {
             if (InfoEnabled)
             {
-                NLog.GlobalDiagnosticsContext.Set("methodParams", methodParams);
+                NLog.MappedDiagnosticsContext.Set("methodParams", methodParams);
                 Log.Info(msg);
-                NLog.GlobalDiagnosticsContext.Set("methodParams", "");
+                NLog.MappedDiagnosticsContext.Set("methodParams", "");
             }
         }
 
@@ -356,11 +361,11 @@ namespace SelvaVio.Logging
         {
             if (InfoEnabled)
             {
-                NLog.GlobalDiagnosticsContext.Set("class", className);
-                NLog.GlobalDiagnosticsContext.Set("method", methodName);
+                NLog.MappedDiagnosticsContext.Set("class", className);
+                NLog.MappedDiagnosticsContext.Set("method", methodName);
                 Log.Info(msg);
-                NLog.GlobalDiagnosticsContext.Set("class", "");
-                NLog.GlobalDiagnosticsContext.Set("method", "");
+                NLog.MappedDiagnosticsContext.Set("class", "");
+                NLog.MappedDiagnosticsContext.Set("method", "");
             }
         }
 
@@ -369,13 +374,13 @@ namespace SelvaVio.Logging
         {
             if (InfoEnabled)
             {
-                NLog.GlobalDiagnosticsContext.Set("class", className);
-                NLog.GlobalDiagnosticsContext.Set("method", methodName);
-                NLog.GlobalDiagnosticsContext.Set("methodParams", methodParams);
+                NLog.MappedDiagnosticsContext.Set("class", className);
+                NLog.MappedDiagnosticsContext.Set("method", methodName);
+                NLog.MappedDiagnosticsContext.Set("methodParams", methodParams);
                 Log.Info(msg);
-                NLog.GlobalDiagnosticsContext.Set("class", "");
-                NLog.GlobalDiagnosticsContext.Set("method", "");
-                NLog.GlobalDiagnosticsContext.Set("methodParams", "");
+                NLog.MappedDiagnosticsContext.Set("class", "");
+                NLog.MappedDiagnosticsContext.Set("method", "");
+                NLog.MappedDiagnosticsContext.Set("methodParams", "");
             }
         }
 
@@ -391,20 +396,20 @@ namespace SelvaVio.Logging
         {
             if (WarnEnabled)
             {
-                NLog.GlobalDiagnosticsContext.Set("methodParams", methodParams);
+                NLog.MappedDiagnosticsContext.Set("methodParams", methodParams);
                 Log.Warn(msg);
-                NLog.GlobalDiagnosticsContext.Set("methodParams", "");
+                NLog.MappedDiagnosticsContext.Set("methodParams", "");
             }
         }
         public void WriteWarn(string msg, string className, string methodName)
         {
             if (WarnEnabled)
             {
-                NLog.GlobalDiagnosticsContext.Set("class", className);
-                NLog.GlobalDiagnosticsContext.Set("method", methodName);
+                NLog.MappedDiagnosticsContext.Set("class", className);
+                NLog.MappedDiagnosticsContext.Set("method", methodName);
                 Log.Warn(msg);
-                NLog.GlobalDiagnosticsContext.Set("class", "");
-                NLog.GlobalDiagnosticsContext.Set("method", "");
+                NLog.MappedDiagnosticsContext.Set("class", "");
+                NLog.MappedDiagnosticsContext.Set("method", "");
             }
         }
 
@@ -413,13 +418,13 @@ namespace SelvaVio.Logging
         {
             if (WarnEnabled)
             {
-                NLog.GlobalDiagnosticsContext.Set("class", className);
-                NLog.GlobalDiagnosticsContext.Set("method", methodName);
-                NLog.GlobalDiagnosticsContext.Set("methodParams", methodParams);
+                NLog.MappedDiagnosticsContext.Set("class", className);
+                NLog.MappedDiagnosticsContext.Set("method", methodName);
+                NLog.MappedDiagnosticsContext.Set("methodParams", methodParams);
                 Log.Warn(msg);
-                NLog.GlobalDiagnosticsContext.Set("class", "");
-                NLog.GlobalDiagnosticsContext.Set("method", "");
-                NLog.GlobalDiagnosticsContext.Set("methodParams", "");
+                NLog.MappedDiagnosticsContext.Set("class", "");
+                NLog.MappedDiagnosticsContext.Set("method", "");
+                NLog.MappedDiagnosticsContext.Set("methodParams", "");
             }
         }
 
@@ -435,9 +440,9 @@ namespace SelvaVio.Logging
         {
             if (DebugEnabled)
             {
-                NLog.GlobalDiagnosticsContext.Set("methodParams", methodParams);
+                NLog.MappedDiagnosticsContext.Set("methodParams", methodParams);
                 Log.Debug(msg);
-                NLog.GlobalDiagnosticsContext.Set("methodParams", "");
+                NLog.MappedDiagnosticsContext.Set("methodParams", "");
             }
         }
 
@@ -445,11 +450,11 @@ namespace SelvaVio.Logging
         {
             if (DebugEnabled)
             {
-                NLog.GlobalDiagnosticsContext.Set("class", className);
-                NLog.GlobalDiagnosticsContext.Set("method", methodName);
+                NLog.MappedDiagnosticsContext.Set("class", className);
+                NLog.MappedDiagnosticsContext.Set("method", methodName);
                 Log.Debug(msg);
-                NLog.GlobalDiagnosticsContext.Set("class", "");
-                NLog.GlobalDiagnosticsContext.Set("method", "");
+                NLog.MappedDiagnosticsContext.Set("class", "");
+                NLog.MappedDiagnosticsContext.Set("method", "");
             }
         }
 
@@ -458,13 +463,13 @@ namespace SelvaVio.Logging
         {
             if (DebugEnabled)
             {
-                NLog.GlobalDiagnosticsContext.Set("class", className);
-                NLog.GlobalDiagnosticsContext.Set("method", methodName);
-                NLog.GlobalDiagnosticsContext.Set("methodParams", methodParams);
+                NLog.MappedDiagnosticsContext.Set("class", className);
+                NLog.MappedDiagnosticsContext.Set("method", methodName);
+                NLog.MappedDiagnosticsContext.Set("methodParams", methodParams);
                 Log.Debug(msg);
-                NLog.GlobalDiagnosticsContext.Set("class", "");
-                NLog.GlobalDiagnosticsContext.Set("method", "");
-                NLog.GlobalDiagnosticsContext.Set("methodParams", "");
+                NLog.MappedDiagnosticsContext.Set("class", "");
+                NLog.MappedDiagnosticsContext.Set("method", "");
+                NLog.MappedDiagnosticsContext.Set("methodParams", "");
             }
         }
 
@@ -491,9 +496,9 @@ namespace SelvaVio.Logging
         {
             if (TraceEnabled)
             {
-                NLog.GlobalDiagnosticsContext.Set("methodParams", methodParams);
+                NLog.MappedDiagnosticsContext.Set("methodParams", methodParams);
                 Log.Trace(msg);
-                NLog.GlobalDiagnosticsContext.Set("methodParams", "");
+                NLog.MappedDiagnosticsContext.Set("methodParams", "");
             }
         }
 
@@ -501,11 +506,11 @@ namespace SelvaVio.Logging
         {
             if (TraceEnabled)
             {
-                NLog.GlobalDiagnosticsContext.Set("class", className);
-                NLog.GlobalDiagnosticsContext.Set("method", methodName);
+                NLog.MappedDiagnosticsContext.Set("class", className);
+                NLog.MappedDiagnosticsContext.Set("method", methodName);
                 Log.Trace(msg);
-                NLog.GlobalDiagnosticsContext.Set("class", "");
-                NLog.GlobalDiagnosticsContext.Set("method", "");
+                NLog.MappedDiagnosticsContext.Set("class", "");
+                NLog.MappedDiagnosticsContext.Set("method", "");
             }
         }
 
@@ -517,13 +522,13 @@ namespace SelvaVio.Logging
         {
             if (TraceEnabled)
             {
-                NLog.GlobalDiagnosticsContext.Set("methodParams", methodParams);
-                NLog.GlobalDiagnosticsContext.Set("class", className);
-                NLog.GlobalDiagnosticsContext.Set("method", methodName);
+                NLog.MappedDiagnosticsContext.Set("methodParams", methodParams);
+                NLog.MappedDiagnosticsContext.Set("class", className);
+                NLog.MappedDiagnosticsContext.Set("method", methodName);
                 Log.Trace(msg);
-                NLog.GlobalDiagnosticsContext.Set("class", "");
-                NLog.GlobalDiagnosticsContext.Set("method", "");
-                NLog.GlobalDiagnosticsContext.Set("methodParams", "");
+                NLog.MappedDiagnosticsContext.Set("class", "");
+                NLog.MappedDiagnosticsContext.Set("method", "");
+                NLog.MappedDiagnosticsContext.Set("methodParams", "");
             }
         }
 
@@ -546,6 +551,7 @@ namespace SelvaVio.Logging
                 try
                 {
                     StringBuilder sb = new StringBuilder("");
+                    bool first = true;
 
                     // A null parameters array throws here, and the outer catch turns that into an
                     // error log entry instead of an exception for the caller.
@@ -572,12 +578,12 @@ namespace SelvaVio.Logging
                             }
                         }
 
-                        // An empty first parameter leaves the builder empty, so the next value
-                        // gets no "|" in front of it. For example, {"", "a"} gives "a" and not
-                        // "|a".
-                        if (sb.ToString() == "")
+                        // Every value after the first gets a "|" in front of it, even when the
+                        // first is empty: {"", "a"} gives "|a".
+                        if (first)
                         {
                             sb.Append(theParam);
+                            first = false;
                         }
                         else
                         {
@@ -604,6 +610,7 @@ namespace SelvaVio.Logging
                 try
                 {
                     StringBuilder sb = new StringBuilder("");
+                    bool first = true;
 
                     foreach (var param in parameters)
                     {
@@ -626,9 +633,10 @@ namespace SelvaVio.Logging
                             }
                         }
 
-                        if (sb.ToString() == "")
+                        if (first)
                         {
                             sb.Append(theParam);
+                            first = false;
                         }
                         else
                         {

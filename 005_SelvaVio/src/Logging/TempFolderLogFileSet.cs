@@ -245,7 +245,7 @@ namespace SelvaVio.Logging
 
         /// <summary>
         /// Copies the logs into a scratch folder and zips that folder into the temp path. Returns
-        /// the zip path, or "" when the list is empty.
+        /// the zip path, or "" when the list is empty or the zip could not be made.
         /// </summary>
         private string ZipTheseLogs(List<string> logs)
         {
@@ -272,15 +272,14 @@ namespace SelvaVio.Logging
 
             var zipFile = System.IO.Path.Combine(System.IO.Path.GetTempPath(), AppName.ToUpper() + " Logs " + GetDateAndTime() + ".zip");
             // The check is on the list, not on what was copied, so a list of only missing files
-            // still returns a zip path. If creating the zip fails, the path is returned even
-            // though no file was made.
+            // still returns a zip path. If creating the zip fails, "" is returned.
             if (logs.Count > 0)
             {
                 try
                 {
                     System.IO.Compression.ZipFile.CreateFromDirectory(aboutTempDir, zipFile);
                 }
-                catch { }
+                catch { zipFile = ""; }
             }
             else
             {
