@@ -6,7 +6,7 @@ using Xunit;
 namespace EnvironmentSelectionUtility.Tests
 {
     /// <summary>
-    /// Job 1's data: the environments file and the current environment.
+    /// The environments file and the current environment that the list is built from.
     /// </summary>
     [Collection("Workstation")]
     public class GlobalTests

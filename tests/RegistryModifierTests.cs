@@ -6,7 +6,7 @@ using Xunit;
 namespace EnvironmentSelectionUtility.Tests
 {
     /// <summary>
-    /// Job 6: RegistryModifier.exe run as the window runs it, in a working folder that holds the
+    /// RegistryModifier.exe run as the window runs it, in a working folder that holds the
     /// environments file, against the scratch registry.
     /// </summary>
     public class RegistryModifierTests

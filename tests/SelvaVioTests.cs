@@ -13,8 +13,8 @@ using Xunit;
 namespace EnvironmentSelectionUtility.Tests
 {
     /// <summary>
-    /// Jobs 7, 8 and 9: the library's logging, log files and PDM names. Each test logs under a
-    /// company and app name of its own, so folders and NLog rules do not meet.
+    /// The library's logging, log files and PDM names. Each test logs under a company and app name
+    /// of its own, so folders and NLog rules do not meet.
     /// </summary>
     public class SelvaVioTests
     {
@@ -33,7 +33,7 @@ namespace EnvironmentSelectionUtility.Tests
         }
 
         [Fact]
-        public void Job7_EachLevelGoesToItsOwnXmlFile()
+        public void EachLevelGoesToItsOwnXmlFile()
         {
             // Another thread logs while the first info entry is on its way to its file, through a
             // rule that comes before the logger's own; each thread keeps its own class and method.
@@ -99,7 +99,7 @@ namespace EnvironmentSelectionUtility.Tests
         }
 
         [Fact]
-        public void Job8_RemoveOldLogsKeepsNewerFoldersAndOtherNames()
+        public void RemoveOldLogsKeepsNewerFoldersAndOtherNames()
         {
             TempFolderLogFileSet files = new TempFolderLogFileSet(app, company);
             string old = Path.Combine(TopLevelFolder, DateTime.Now.AddDays(-8).ToString("yyyyMMdd", CultureInfo.InvariantCulture));
@@ -121,7 +121,7 @@ namespace EnvironmentSelectionUtility.Tests
         }
 
         [Fact]
-        public void Job8_ZipsHoldTheWrittenLogs()
+        public void ZipsHoldTheWrittenLogs()
         {
             TempFolderLogFileSet files = new TempFolderLogFileSet(app, company);
             Assert.Equal("", files.ZipTodaysLogs());
@@ -145,7 +145,7 @@ namespace EnvironmentSelectionUtility.Tests
         }
 
         [Fact]
-        public void Job9_LanguageFileNamesReplaceStandardNames()
+        public void LanguageFileNamesReplaceStandardNames()
         {
             string langFile = Path.Combine(Path.GetTempPath(), company + ".lng");
             File.WriteAllText(langFile,

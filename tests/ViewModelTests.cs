@@ -16,7 +16,8 @@ using Xunit;
 namespace EnvironmentSelectionUtility.Tests
 {
     /// <summary>
-    /// Jobs 1 to 5 through the view models, joined as the window joins them.
+    /// Listing, loading, deleting and saving environments through the view models, joined as the
+    /// window joins them.
     /// </summary>
     [Collection("Workstation")]
     public class ViewModelTests
@@ -61,7 +62,7 @@ namespace EnvironmentSelectionUtility.Tests
         }
 
         [Fact]
-        public void Job1_ListsEnvironmentsAndPreselectsTheCurrentOne()
+        public void ListsEnvironmentsAndPreselectsTheCurrentOne()
         {
             VMChangeEnvironment vm = new VMChangeEnvironment();
             List<string> changed = new List<string>();
@@ -77,7 +78,7 @@ namespace EnvironmentSelectionUtility.Tests
         }
 
         [Fact]
-        public void Job2_ClientRunningIsSeen()
+        public void ClientRunningIsSeen()
         {
             Assert.False(General.IsDaldeRioRunning());
             string program = Path.Combine(Scratch.Root, "DBWALONE");
@@ -99,7 +100,7 @@ namespace EnvironmentSelectionUtility.Tests
         }
 
         [Fact]
-        public void Job3_LoadMapsTheEnvironmentsDrives()
+        public void LoadMapsTheEnvironmentsDrives()
         {
             EnvironmentLoader loader = Load(NewPicker(), "Drives Only");
 
@@ -109,7 +110,7 @@ namespace EnvironmentSelectionUtility.Tests
         }
 
         [Fact]
-        public void Job3_FailedDriveRestoresTheFirstAndALaterLoadSucceeds()
+        public void FailedDriveRestoresTheFirstAndALaterLoadSucceeds()
         {
             VMChangeEnvironment vm = NewPicker();
 
@@ -124,7 +125,7 @@ namespace EnvironmentSelectionUtility.Tests
         }
 
         [Fact]
-        public void Job3_MissingRegistryModifierRestoresDrives()
+        public void MissingRegistryModifierRestoresDrives()
         {
             EnvironmentLoader loader = Load(NewPicker(), "With Registry");
 
@@ -134,7 +135,7 @@ namespace EnvironmentSelectionUtility.Tests
         }
 
         [Fact]
-        public void Job4_DeleteRemovesEnvironmentFromListAndFile()
+        public void DeleteRemovesEnvironmentFromListAndFile()
         {
             VMChangeEnvironment vm = NewPicker();
             Select(vm, "Delete Me");
@@ -149,7 +150,7 @@ namespace EnvironmentSelectionUtility.Tests
         }
 
         [Fact]
-        public void Job5_SavesCurrentSetupWithTheCheckedDrives()
+        public void SavesCurrentSetupWithTheCheckedDrives()
         {
             VMCurrentEnvironment vm = new VMCurrentEnvironment();
             vm.Load();
