@@ -11,10 +11,7 @@ namespace EnvironmentSelectionUtility.Data.Environments;
 public class DaldeRioEnvironmentSimplified : IDaldeRioEnvironment
 {
     private DatabaseConnection _dbwcustConnection;
-    /// <summary>
-    /// DbwmatConnection reads and writes this field.
-    /// </summary>
-    private DatabaseConnection _dbwpartConnection;
+    private DatabaseConnection _dbwmatConnection;
     private string _globalParametersPath = "";
     private DatabaseConnection _mainConnection;
     private Dictionary<string, string> _mappedDrives;
@@ -61,8 +58,8 @@ public class DaldeRioEnvironmentSimplified : IDaldeRioEnvironment
 
     public DatabaseConnection DbwmatConnection
     {
-        get => _dbwpartConnection;
-        set => _dbwpartConnection = value;
+        get => _dbwmatConnection;
+        set => _dbwmatConnection = value;
     }
 
     public Dictionary<string, string> MappedDrives

@@ -40,10 +40,10 @@ namespace EnvironmentSelectionUtility.Data.Logging
             string appName = "EnvironmentSelectionUtility";
 
             //This sets the log file to a temporary location.
-            SelvaVio.Logging.ILogFileSet log = new SelvaVio.Logging.TempFolderLogFileSet( appName, "GARVAREN");
+            SelvaVio.Logging.ILogFileSet logFileSet = new SelvaVio.Logging.TempFolderLogFileSet( appName, "GARVAREN");
 
             // Every log write in the program goes through this single NLog-backed logger.
-            _log = new SelvaVio.Logging.NLogLogger(appName, log);
+            _log = new SelvaVio.Logging.NLogLogger(appName, logFileSet);
         }
     }
 }

@@ -110,12 +110,12 @@ namespace EnvironmentSelectionUtility.Logic.ChangeEnvironment
 
 			// if drive is already mapped, unmap it first
 
-			string mappedDriveString;
+			string mappingErrorMsg;
 			if (MappedDrives.GetMappedPath(driveLetter) != "")
 			{
-				if (!MappedDrives.UnMapDrive(driveLetter, out mappedDriveString))
+				if (!MappedDrives.UnMapDrive(driveLetter, out mappingErrorMsg))
 				{
-					errMsg = "Unable to unmap existing drive " + driveLetter + ": " + mappedDriveString;
+					errMsg = "Unable to unmap existing drive " + driveLetter + ": " + mappingErrorMsg;
 					Log.TraceEnd(this.GetType().Name, MethodBase.GetCurrentMethod().Name, new object[] { driveLetter, networkPath, false });
 					return false;
 				}
@@ -124,9 +124,9 @@ namespace EnvironmentSelectionUtility.Logic.ChangeEnvironment
 
 			// map the drive
 
-			if (!MappedDrives.MapDrive(driveLetter, networkPath, out mappedDriveString))
+			if (!MappedDrives.MapDrive(driveLetter, networkPath, out mappingErrorMsg))
 			{
-				errMsg = mappedDriveString;
+				errMsg = mappingErrorMsg;
 				Log.TraceEnd(this.GetType().Name, MethodBase.GetCurrentMethod().Name, new object[] { driveLetter, networkPath, false });
 				return false;
 			}

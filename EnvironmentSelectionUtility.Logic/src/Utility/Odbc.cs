@@ -11,7 +11,7 @@ namespace EnvironmentSelectionUtility.Logic.Utility
 		#region Constants
 
 		private const string odbcRegKey = @"SOFTWARE\ODBC\ODBC.INI\";
-		private const string driverKeyStart = @"SOFTWARE\ODBC\ODBC.INI\ODBC Data Sources";
+		private const string dataSourcesKey = @"SOFTWARE\ODBC\ODBC.INI\ODBC Data Sources";
 
 		#endregion
 		#region Logging
@@ -243,10 +243,10 @@ namespace EnvironmentSelectionUtility.Logic.Utility
 				if (retVal)
 				{
 					string errMsg;
-					retVal = RegistryUtility.Instance.Writer.SetLocalMachineRegistryValue(driverKeyStart, dsnName, driverName, RegistryValueKind.String, out errMsg);
+					retVal = RegistryUtility.Instance.Writer.SetLocalMachineRegistryValue(dataSourcesKey, dsnName, driverName, RegistryValueKind.String, out errMsg);
 					if (retVal)
 					{
-						retVal = RegistryUtility.Instance.Writer.SetLocalMachineWow64RegistryValue(driverKeyStart, dsnName, driverName, RegistryValueKind.String, out errMsg);
+						retVal = RegistryUtility.Instance.Writer.SetLocalMachineWow64RegistryValue(dataSourcesKey, dsnName, driverName, RegistryValueKind.String, out errMsg);
 						// Only the native-view writes are reverted here, because the Wow64 name
 						// write is the one that failed. If the original driver path is empty, the
 						// Driver value is left at the new path.
@@ -254,7 +254,7 @@ namespace EnvironmentSelectionUtility.Logic.Utility
 						{
 							// revert driver path in ODBC and driver name in original device path
 							if (origDriverFilePath != "") { UpdateOdbcStringValue(dsnName, "Driver", origDriverFilePath); }
-							RegistryUtility.Instance.Writer.SetLocalMachineRegistryValue(driverKeyStart, dsnName, origDriverName, RegistryValueKind.String, out errMsg);
+							RegistryUtility.Instance.Writer.SetLocalMachineRegistryValue(dataSourcesKey, dsnName, origDriverName, RegistryValueKind.String, out errMsg);
 						}
 					}
 					else
@@ -297,8 +297,8 @@ namespace EnvironmentSelectionUtility.Logic.Utility
 				string errMsg;
 				RegistryUtility.Instance.Writer.DeleteSubKey(odbcRegKey.TrimEnd('\\'), dsnName, out errMsg);
 				RegistryUtility.Instance.Writer.DeleteWow64SubKey(odbcRegKey.TrimEnd('\\'), dsnName, out errMsg);
-				RegistryUtility.Instance.Writer.DeleteLocalMachineRegistryValue(driverKeyStart, dsnName, out errMsg);
-				RegistryUtility.Instance.Writer.DeleteLocalMachineWow64RegistryValue(driverKeyStart, dsnName, out errMsg);
+				RegistryUtility.Instance.Writer.DeleteLocalMachineRegistryValue(dataSourcesKey, dsnName, out errMsg);
+				RegistryUtility.Instance.Writer.DeleteLocalMachineWow64RegistryValue(dataSourcesKey, dsnName, out errMsg);
 			}
 
 			Log.TraceEnd(typeof(Odbc).FullName, MethodBase.GetCurrentMethod().Name, retVal.ToString());
@@ -328,7 +328,7 @@ namespace EnvironmentSelectionUtility.Logic.Utility
 					retVal = RegistryUtility.Instance.Writer.CreateWow64SubKey(odbcRegKeyBase, dbConn.OdbcName, out errMsg);
 					if (retVal)
 					{
-						string driverPath = driverKeyStart;
+						string driverPath = dataSourcesKey;
 						retVal = RegistryUtility.Instance.Writer.SetLocalMachineRegistryValue(driverPath, dbConn.OdbcName, dbConn.OdbcDriver, RegistryValueKind.String, out errMsg);
 						if (retVal)
 						{
@@ -393,7 +393,7 @@ namespace EnvironmentSelectionUtility.Logic.Utility
 
 			bool retVal = false;
 
-			string driverCheckPath = driverKeyStart;
+			string driverCheckPath = dataSourcesKey;
 
 			if (RegistryUtility.Instance.Reader.GetLocalMachineRegistryValue(driverCheckPath, dsnName) != "")
 			{
