@@ -176,7 +176,7 @@ namespace ChangeEnvironment
         private void ShowMessage(string title, string message)
         {
             MessageDialog dlg = new MessageDialog(title, message);
-            dlg.OkClicked += new EventHandler(this.MessageOkClicked);
+            dlg.OkClicked += this.MessageOkClicked;
 
             this.cp.Content = dlg;
 

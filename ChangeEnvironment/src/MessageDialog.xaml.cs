@@ -21,7 +21,7 @@ namespace ChangeEnvironment
             {
                 if (this.cmdOk == null)
                 {
-                    this.cmdOk = new RelayCommand(new Action(OnOk));
+                    this.cmdOk = new RelayCommand(OnOk);
                 }
 
                 return this.cmdOk;

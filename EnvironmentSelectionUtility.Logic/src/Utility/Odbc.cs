@@ -112,11 +112,11 @@ namespace EnvironmentSelectionUtility.Logic.Utility
 			{
 				// Only Windows authentication maps to true; every other type clears the
 				// Trusted_Connection value.
-				retVal = UpdateTrustedConnection(dsnName, ((dbConn.OdbcAuthentication == Data.Enums.OdbcAuthenticationTypes.WindowsAuthentication) ? true : false));
+				retVal = UpdateTrustedConnection(dsnName, dbConn.OdbcAuthentication == Data.Enums.OdbcAuthenticationTypes.WindowsAuthentication);
 				if (!retVal)
 				{
 					// failed, revert old settings
-					UpdateTrustedConnection(dsnName, ((originalConnection.OdbcAuthentication == Data.Enums.OdbcAuthenticationTypes.WindowsAuthentication) ? true : false));
+					UpdateTrustedConnection(dsnName, originalConnection.OdbcAuthentication == Data.Enums.OdbcAuthenticationTypes.WindowsAuthentication);
 					if (driverUpdated) { UpdateDriver(dsnName, originalConnection.OdbcDriver, originalConnection.OdbcDriver); }
 					if (databaseUpdated) { UpdateDatabase(dsnName, originalConnection.OdbcDatabase); }
 					if (serverUpdated) { UpdateServer(dsnName, originalConnection.OdbcServer); }
@@ -328,18 +328,17 @@ namespace EnvironmentSelectionUtility.Logic.Utility
 					retVal = RegistryUtility.Instance.Writer.CreateWow64SubKey(odbcRegKeyBase, dbConn.OdbcName, out errMsg);
 					if (retVal)
 					{
-						string driverPath = dataSourcesKey;
-						retVal = RegistryUtility.Instance.Writer.SetLocalMachineRegistryValue(driverPath, dbConn.OdbcName, dbConn.OdbcDriver, RegistryValueKind.String, out errMsg);
+						retVal = RegistryUtility.Instance.Writer.SetLocalMachineRegistryValue(dataSourcesKey, dbConn.OdbcName, dbConn.OdbcDriver, RegistryValueKind.String, out errMsg);
 						if (retVal)
 						{
-							retVal = RegistryUtility.Instance.Writer.SetLocalMachineWow64RegistryValue(driverPath, dbConn.OdbcName, dbConn.OdbcDriver, RegistryValueKind.String, out errMsg);
+							retVal = RegistryUtility.Instance.Writer.SetLocalMachineWow64RegistryValue(dataSourcesKey, dbConn.OdbcName, dbConn.OdbcDriver, RegistryValueKind.String, out errMsg);
 							if (retVal)
 							{
 								// update with all the rest of the values; on failure remove the data source we just made
 								retVal = UpdateDatabase(dbConn.OdbcName, dbConn.OdbcDatabase) &&
 									UpdateServer(dbConn.OdbcName, dbConn.OdbcServer) &&
 									UpdateDriver(dbConn.OdbcName, dbConn.OdbcDriver, dbConn.OdbcDriver) &&
-									UpdateTrustedConnection(dbConn.OdbcName, ((dbConn.OdbcAuthentication == Data.Enums.OdbcAuthenticationTypes.WindowsAuthentication) ? true : false));
+									UpdateTrustedConnection(dbConn.OdbcName, dbConn.OdbcAuthentication == Data.Enums.OdbcAuthenticationTypes.WindowsAuthentication);
 								if (!retVal) { ResetThisDatabaseConnection(dbConn.OdbcName, null); }
 							}
 							else
@@ -350,7 +349,7 @@ namespace EnvironmentSelectionUtility.Logic.Utility
 								string absentErrMsg2;
 								RegistryUtility.Instance.Writer.DeleteWow64SubKey(odbcRegKeyBase, dbConn.OdbcName, out absentErrMsg2);
 								string absentErrMsg3;
-								RegistryUtility.Instance.Writer.DeleteLocalMachineRegistryValue(driverPath, dbConn.OdbcName, out absentErrMsg3);
+								RegistryUtility.Instance.Writer.DeleteLocalMachineRegistryValue(dataSourcesKey, dbConn.OdbcName, out absentErrMsg3);
 							}
 						}
 						else
@@ -393,9 +392,7 @@ namespace EnvironmentSelectionUtility.Logic.Utility
 
 			bool retVal = false;
 
-			string driverCheckPath = dataSourcesKey;
-
-			if (RegistryUtility.Instance.Reader.GetLocalMachineRegistryValue(driverCheckPath, dsnName) != "")
+			if (RegistryUtility.Instance.Reader.GetLocalMachineRegistryValue(dataSourcesKey, dsnName) != "")
 			{
 				retVal = true;
 			}
